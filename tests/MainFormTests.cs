@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using PandaTVRecorder;
+using Xunit;
+
+[Collection("room server")]
+public class MainFormTests : IDisposable
+{
+    private readonly MainForm form = new MainForm();
+    private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".flv");
+
+    public void Dispose()
+    {
+        form.Dispose();
+        File.Delete(path);
+    }
+
+    private void AssertRecorded()
+    {
+        byte[] data = File.ReadAllBytes(path);
+        Assert.Equal("FLV", Encoding.ASCII.GetString(data, 0, 3));
+        Assert.True(data.Length > 13);
+    }
+
+    [Fact]
+    public void LiveRoomIsRecordedUntilItsBroadcastEnds()
+    {
+        form.Record(new FLV("10"), path);
+        AssertRecorded();
+    }
+
+    [Fact]
+    public void RecordingStopsOnceTheUserWantsItTo()
+    {
+        FLV flv = new FLV("40");
+        Task.Delay(1000).ContinueWith(_ => flv.isUserWantThreadStop = true);
+        Stopwatch watch = Stopwatch.StartNew();
+        form.Record(flv, path);
+        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30));
+        AssertRecorded();
+    }
+
+    [Fact]
+    public void RoomWithoutItsMainHostIsRecordedFromABackup()
+    {
+        form.Record(new FLV("30"), path);
+        AssertRecorded();
+    }
+
+    [Fact]
+    public void RoomThatIsNotLiveWritesNoFile()
+    {
+        form.Record(new FLV("20"), path);
+        Assert.False(File.Exists(path));
+    }
+
+    [Fact]
+    public void FileHeldOpenIsLeftUntouched()
+    {
+        File.WriteAllText(path, "held");
+        using (new FileStream(path, FileMode.Open))
+        {
+            form.Record(new FLV("10"), path);
+        }
+        Assert.Equal("held", File.ReadAllText(path));
+    }
+}
