@@ -12,6 +12,11 @@ namespace PandaTVRecorder
         /// </summary>
         private FLV recording;
 
+        /// <summary>
+        /// 用户已要求关闭窗口，录制结束后关闭
+        /// </summary>
+        private bool closing;
+
         public MainForm()
         {
             InitializeComponent();
@@ -30,6 +35,18 @@ namespace PandaTVRecorder
             buttonRecord.Text = "停止录制";
             string path = Path.Combine(Application.StartupPath, flv.roomID + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".flv");
             new Thread(() => Record(flv, path)) { IsBackground = true }.Start();
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (recording != null)
+            {
+                // 先停止录制，文件关闭后再关闭窗口
+                recording.isUserWantThreadStop = true;
+                closing = true;
+                e.Cancel = true;
+            }
+            base.OnFormClosing(e);
         }
 
         /// <summary>
@@ -72,6 +89,10 @@ namespace PandaTVRecorder
             {
                 recording = null;
                 buttonRecord.Text = "开始录制";
+                if (closing)
+                {
+                    Close();
+                }
             });
         }
 

@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using PandaTVRecorder;
 using Xunit;
 
@@ -66,5 +69,27 @@ public class MainFormTests : IDisposable
             form.Record(new FLV("10"), path);
         }
         Assert.Equal("held", File.ReadAllText(path));
+    }
+
+    [Fact]
+    public void ClosingTheWindowEndsTheRecordingFirst()
+    {
+        form.Show();
+        Control state = form.Controls["labelState"];
+        FLV flv = new FLV("40");
+        // As the button does, without writing beside the test host.
+        typeof(MainForm).GetField("recording", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, flv);
+        Task.Run(() => form.Record(flv, path));
+        for (int i = 0; i < 100 && !form.IsDisposed; i++)
+        {
+            if (i == 10)
+            {
+                form.Close();
+            }
+            Application.DoEvents();
+            Thread.Sleep(100);
+        }
+        Assert.StartsWith("录制结束", state.Text);
+        AssertRecorded();
     }
 }
