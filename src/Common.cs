@@ -74,6 +74,7 @@ namespace PandaTVRecorder
 		/// </summary>
 		public static string HttpGetConnectToServerFor(string serverUrl)
 		{
+			HttpWebResponse httpWebResponse = null;
 			try
 			{
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(serverUrl);
@@ -81,7 +82,7 @@ namespace PandaTVRecorder
 				httpWebRequest.Method = "GET";
 				httpWebRequest.Timeout = 15000;
 				httpWebRequest.ServicePoint.Expect100Continue = false;
-				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+				httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				Stream stream = httpWebResponse.GetResponseStream();
 				// Gzip replies are unwrapped by hand because automatic decompression is not
 				// enabled on the request.
@@ -98,6 +99,10 @@ namespace PandaTVRecorder
 			}
 			catch
 			{
+			}
+			finally
+			{
+				httpWebResponse?.Close();
 			}
 			return string.Empty;
 		}

@@ -73,7 +73,7 @@ namespace PandaTVRecorder
                     return "http://pl" + 3 + ".live.panda.tv/live_panda/" + roomKeyValue + ".flv";
                 }
             }
-            return content;
+            return string.Empty;
         }
 
         public string GetFLVURLBak2()
@@ -104,7 +104,7 @@ namespace PandaTVRecorder
                 }
             }
 
-            return content;
+            return string.Empty;
         }
         /// <summary>
         /// 获取flvURL
@@ -138,7 +138,7 @@ namespace PandaTVRecorder
                     return "http://pl" + roomKeyPlFlag + ".live.panda.tv/live_panda/" + roomKeyValue + ".flv";
                 }
             }
-            return content;
+            return string.Empty;
         }
         public string GetRoomName()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -71,18 +72,26 @@ namespace PandaTVRecorder
                 }
                 else
                 {
-                    using (stream)
-                    using (FileStream file = new FileStream(path, FileMode.Create))
+                    try
                     {
-                        byte[] buffer = new byte[8192];
-                        int count;
-                        while (!flv.isUserWantThreadStop && (count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        using (stream)
+                        using (FileStream file = new FileStream(path, FileMode.Create))
                         {
-                            file.Write(buffer, 0, count);
-                            ShowState("正在录制：" + Common.GetSize(file.Length));
+                            byte[] buffer = new byte[8192];
+                            int count;
+                            while (!flv.isUserWantThreadStop && (count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                            {
+                                file.Write(buffer, 0, count);
+                                ShowState("正在录制：" + Common.GetSize(file.Length));
+                            }
                         }
+                        ShowState("录制结束：" + Path.GetFileName(path));
                     }
-                    ShowState("录制结束：" + Path.GetFileName(path));
+                    catch (Exception e) when (e is IOException || e is WebException)
+                    {
+                        // 直播流中断，已录制的部分留在文件里
+                        ShowState("录制中断：" + Path.GetFileName(path));
+                    }
                 }
             }
             OnWindowThread(() =>

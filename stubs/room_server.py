@@ -3,7 +3,7 @@
 
 Usage: python3 stubs/room_server.py PORT [ROOMS_FILE]   (ROOMS_FILE defaults to stubs/rooms.json)
 """
-import gzip, json, os, struct, sys, time
+import gzip, json, os, socket, struct, sys, time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlsplit
 
@@ -59,6 +59,9 @@ class Handler(BaseHTTPRequestHandler):
                     time.sleep(delay)
                 self.wfile.write(flv_tag(n * TAG_MS, bytes([0x17, 1]) + n.to_bytes(4, "big") * 64))
                 self.wfile.flush()
+            if room.get("reset"):  # the connection is cut off instead of closed
+                self.connection.setsockopt(socket.SOL_SOCKET, socket.SO_LINGER, struct.pack("ii", 1, 0))
+                self.connection.close()
         except (BrokenPipeError, ConnectionResetError):
             pass
 

@@ -81,6 +81,9 @@ public class FLVTests
         FLV flv = new FLV("99");
         Assert.Equal("", flv.GetRoomName());
         Assert.Equal("", flv.GetRoomTitle());
+        Assert.Equal("", flv.GetFLVURL());
+        Assert.Equal("", flv.GetFLVURLBak());
+        Assert.Equal("", flv.GetFLVURLBak2());
         Assert.False(flv.isLive());
     }
 

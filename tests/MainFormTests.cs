@@ -47,6 +47,14 @@ public class MainFormTests : IDisposable
     }
 
     [Fact]
+    public void DroppedStreamKeepsWhatWasRecorded()
+    {
+        form.Record(new FLV("50"), path);
+        Assert.StartsWith("录制中断", form.Controls["labelState"].Text);
+        AssertRecorded();
+    }
+
+    [Fact]
     public void RoomWithoutItsMainHostIsRecordedFromABackup()
     {
         form.Record(new FLV("30"), path);
