@@ -33,18 +33,17 @@ namespace PandaTVRecorder
 		/// </summary>
 		public static bool VerifyFileIsOpen(string strfilepath)
 		{
-			string text = strfilepath;
-			if (!File.Exists(text))
+			if (!File.Exists(strfilepath))
 			{
 				return false;
 			}
-			IntPtr intPtr = Common._lopen(text, Common.OF_READWRITE | Common.OF_SHARE_DENY_NONE);
-			if (intPtr.Equals(Common.HFILE_ERROR))
+			IntPtr handle = _lopen(strfilepath, OF_READWRITE | OF_SHARE_DENY_NONE);
+			if (handle.Equals(HFILE_ERROR))
 			{
 				return true;
 			}
 			// The handle is opened only to probe access and is closed right away.
-			Common.CloseHandle(intPtr);
+			CloseHandle(handle);
 			return false;
 		}
 
@@ -54,9 +53,8 @@ namespace PandaTVRecorder
 			return regex.Replace(s, delegate(Match m)
 			{
 				short num = 0;
-				bool flag = !short.TryParse(m.Groups[1].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out num);
 				string result;
-				if (flag)
+				if (!short.TryParse(m.Groups[1].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out num))
 				{
 					result = m.Value;
 				}
@@ -86,8 +84,7 @@ namespace PandaTVRecorder
 				Stream stream = httpWebResponse.GetResponseStream();
 				// Gzip replies are unwrapped by hand because automatic decompression is not
 				// enabled on the request.
-				bool flag = httpWebResponse.ContentEncoding.ToLower().Contains("gzip");
-				if (flag)
+				if (httpWebResponse.ContentEncoding.ToLower().Contains("gzip"))
 				{
 					stream = new GZipStream(stream, CompressionMode.Decompress);
 				}
@@ -113,24 +110,21 @@ namespace PandaTVRecorder
 		/// </summary>
 		public static string GetSize(double size)
 		{
-			bool flag = size < 1024.0;
 			string result;
-			if (flag)
+			if (size < 1024.0)
 			{
 				result = size + "字节";
 			}
 			else
 			{
-				bool flag2 = size < 1048576.0;
-				if (flag2)
+				if (size < 1048576.0)
 				{
 					double num = size / 1024.0;
 					result = num.ToString("0.00") + "K";
 				}
 				else
 				{
-					bool flag3 = size < 1073741824.0;
-					if (flag3)
+					if (size < 1073741824.0)
 					{
 						double num2 = size / 1024.0 / 1024.0;
 						result = num2.ToString("0.00") + "M";
@@ -159,8 +153,7 @@ namespace PandaTVRecorder
 			httpWebRequest.ServicePoint.Expect100Continue = false;
 			HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 			Stream stream = httpWebResponse.GetResponseStream();
-			bool flag = httpWebResponse.ContentEncoding.ToLower().Contains("gzip");
-			if (flag)
+			if (httpWebResponse.ContentEncoding.ToLower().Contains("gzip"))
 			{
 				stream = new GZipStream(stream, CompressionMode.Decompress);
 			}
