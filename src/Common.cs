@@ -119,20 +119,17 @@ namespace PandaTVRecorder
 			{
 				if (size < 1048576.0)
 				{
-					double num = size / 1024.0;
-					result = num.ToString("0.00") + "K";
+					result = (size / 1024.0).ToString("0.00") + "K";
 				}
 				else
 				{
 					if (size < 1073741824.0)
 					{
-						double num2 = size / 1024.0 / 1024.0;
-						result = num2.ToString("0.00") + "M";
+						result = (size / 1024.0 / 1024.0).ToString("0.00") + "M";
 					}
 					else
 					{
-						double num3 = size / 1024.0 / 1024.0 / 1024.0;
-						result = num3.ToString("0.00") + "G";
+						result = (size / 1024.0 / 1024.0 / 1024.0).ToString("0.00") + "G";
 					}
 				}
 			}
