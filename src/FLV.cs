@@ -146,8 +146,8 @@ namespace PandaTVRecorder
             {
                 return string.Empty;
             }
-            Regex roomKeyRegex = new Regex("name\":\"(?<roomName>.+?)\"");//正则表达式表达
-            MatchCollection mc = roomKeyRegex.Matches(content);    //逐步检验
+            Regex roomNameRegex = new Regex("name\":\"(?<roomName>.+?)\"");//正则表达式表达
+            MatchCollection mc = roomNameRegex.Matches(content);    //逐步检验
             string roomKeyValue = string.Empty;
             string roomName = string.Empty;
 
@@ -174,8 +174,8 @@ namespace PandaTVRecorder
             }
             // The lazy prefix takes the first "name" after "roominfo", whereas GetRoomName takes
             // the first "name" anywhere in the reply.
-            Regex roomKeyRegex = new Regex("roominfo.+?name\":\"(?<roomTitle>.+?)\"");//正则表达式表达
-            MatchCollection mc = roomKeyRegex.Matches(content);    //逐步检验
+            Regex roomTitleRegex = new Regex("roominfo.+?name\":\"(?<roomTitle>.+?)\"");//正则表达式表达
+            MatchCollection mc = roomTitleRegex.Matches(content);    //逐步检验
             string roomKeyValue = string.Empty;
             string roomTitle = string.Empty;
             if (mc.Count > 0)
@@ -204,8 +204,8 @@ namespace PandaTVRecorder
             {
                 return false;
             }
-            Regex roomKeyRegex = new Regex("\"status\":\"(?<isLive>.+?)\"");//正则表达式表达
-            MatchCollection mc = roomKeyRegex.Matches(content);    //逐步检验
+            Regex statusRegex = new Regex("\"status\":\"(?<isLive>.+?)\"");//正则表达式表达
+            MatchCollection mc = statusRegex.Matches(content);    //逐步检验
             string roomKeyValue = string.Empty;
             string roomKeyPlFlag = string.Empty;
             bool isLive = false;
@@ -217,7 +217,7 @@ namespace PandaTVRecorder
                 {
 
                     // Only a status of "2" counts as live.
-                    isLive = mc[i].Groups["isLive"].Value.ToString().Trim()== "2" ? true : false;//取出结果
+                    isLive = mc[i].Groups["isLive"].Value.Trim() == "2";//取出结果
                    
                 }
             }
