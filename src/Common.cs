@@ -90,7 +90,6 @@ namespace PandaTVRecorder
 				}
 				StreamReader streamReader = new StreamReader(stream, Encoding.UTF8);
 				string result = streamReader.ReadToEnd();
-				httpWebResponse.Close();
 				streamReader.Close();
 				return result;
 			}
